@@ -10,7 +10,7 @@ namespace TUSB3x10_EEPROM_Burner
     /// </summary>
     public class Hid_3410collection : DeviceCollection
     {
-        public Hid_3410collection(ParentLevel ParentLevel) : base(HidAccess.GetHidGuid(), ParentLevel)
+        public Hid_3410collection(DeviceAccess.ParentLevel ParentLevel) : base(HidAccess.GetHidGuid(), ParentLevel)
         {
             Supported_3410FeatureReports.Add(new byte[]{0, 0xEB, 0xEB});
             Supported_3410FeatureReports.Add(new byte[]{0, 1, 0xCA});
