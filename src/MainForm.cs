@@ -32,7 +32,6 @@ namespace TUSB3x10_EEPROM_Burner
             DeviceTypeComboBox.SelectedIndex = 0;
             TransferTypeComboBox.SelectedItem = Program.TransferType;
             HexTypeComboBox.SelectedIndex = 0;
-            NotSerializedCheckBox.Checked = Program.NotSerialized;
         }
 
         private Program.SupportedDevices DeviceType

@@ -312,9 +312,10 @@ static void eeprom_report(struct board *b, const unsigned char *r)
         return;
     }
 
-    int n = b->remaining < REPORT_LEN - 3 ? b->remaining : REPORT_LEN - 3;
+    if (cmd == CMD_READ_EEPROM)
+        room = REPORT_LEN - 3;                          /* the reply's room after command and status */
+    int n = b->remaining < room ? b->remaining : room;
     if (cmd == CMD_WRITE_EEPROM) {
-        n = b->remaining < room ? b->remaining : room;
         for (int i = 0; i < n; i++)
             b->eeprom[(b->addr + i) % EEPROM_SIZE] = data[i];
     } else {
