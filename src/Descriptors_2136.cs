@@ -25,7 +25,7 @@ namespace TUSB3x10_EEPROM_Burner
         #endregion Private Variables
 
         #region Describable Proprties
-        [Category("01. Device Descriptor (Hub)")]
+        [Category("01. Hub Device Descriptor (Hub)")]
         public string idVendor
         {
             get
@@ -165,13 +165,15 @@ namespace TUSB3x10_EEPROM_Burner
 
             int i = StringValue.Length;
             int b = 0;
+            byte[] ParsedBytes = (byte[])ReturnBytes.Clone();
             while ((i - 2) >= 0)
             {
                 i = i - 2;
                 string HexVal = StringValue.Substring(i, 2);
-                ReturnBytes[b] = Byte.Parse(HexVal, System.Globalization.NumberStyles.HexNumber);
+                ParsedBytes[b] = Byte.Parse(HexVal, System.Globalization.NumberStyles.HexNumber);
                 b++;
             }
+            ReturnBytes = ParsedBytes;
 
 
         }

@@ -148,22 +148,25 @@ namespace TUSB3x10_EEPROM_Burner
 
         /// <summary>
         /// Inverse of MultipleBytesToString: pairs are read from the end of the string, so "0451"
-        /// stores 0x51 then 0x04. Writes one byte per pair into the given array without resizing
-        /// it, so the string must have at most twice its length in hex digits; an odd leading digit
-        /// is ignored, and non-hex digits make Byte.Parse throw.
+        /// stores 0x51 then 0x04. Writes one byte per pair into a copy of the given array without
+        /// resizing it, so the string must have at most twice its length in hex digits; an odd
+        /// leading digit is ignored, and non-hex digits make Byte.Parse throw before the copy
+        /// replaces the array.
         /// </summary>
         public static void StringToMultipleBytes(string StringValue, ref byte[] ReturnBytes)
         {
 
             int i = StringValue.Length;
             int b = 0;
+            byte[] ParsedBytes = (byte[])ReturnBytes.Clone();
             while ((i - 2) >= 0)
             {
                 i = i - 2;
                 string HexVal = StringValue.Substring(i, 2);
-                ReturnBytes[b] = Byte.Parse(HexVal, System.Globalization.NumberStyles.HexNumber);
+                ParsedBytes[b] = Byte.Parse(HexVal, System.Globalization.NumberStyles.HexNumber);
                 b++;
             }
+            ReturnBytes = ParsedBytes;
 
 
         }

@@ -198,6 +198,7 @@ namespace TUSB3x10_EEPROM_Burner
                         // Instance ID of the ancestor picked by ParentLevel. With NoParent it
                         // equals _friendlyPath.
                         dev._parentPath = Marshal.PtrToStringAuto(pDeviceInstanceId);
+                        Marshal.FreeHGlobal(pDeviceInstanceId);
 
                         //get the device class information
                         dev._class = GetProperty(info, DeviceAccess.SPDRP_CLASS, null);
@@ -212,6 +213,8 @@ namespace TUSB3x10_EEPROM_Burner
 
                         _devicesList.Add(dev);
                     }
+
+                    Marshal.FreeHGlobal(DeviceInterfaceDetailData);
 
                 } while (true);
 
@@ -246,10 +249,13 @@ namespace TUSB3x10_EEPROM_Burner
             if (!DeviceAccess.SetupDiGetDeviceRegistryProperty(_deviceInfoSet, ref devData,
                 property, out propType, pszBuff, bufferSize, out requiredSize))
             {
+                Marshal.FreeHGlobal(pszBuff);
                 return defaultValue;
             }
 
-            return Marshal.PtrToStringAuto(pszBuff);
+            string value = Marshal.PtrToStringAuto(pszBuff);
+            Marshal.FreeHGlobal(pszBuff);
+            return value;
         }
         #endregion
 

@@ -66,7 +66,7 @@ namespace TUSB3x10_EEPROM_Burner
 
 
         [DllImport("hid.dll", SetLastError = true)]
-        internal static extern int HidP_GetValueCaps(int ReportType, out byte[] ValueCaps, ref int ValueCapsLength, ref IntPtr PreparsedData);
+        internal static extern int HidP_GetValueCaps(int ReportType, byte[] ValueCaps, ref int ValueCapsLength, IntPtr PreparsedData);
 
         #endregion
 
