@@ -55,7 +55,7 @@ namespace TUSB3x10_EEPROM_Burner
                 Address += tmp;
                 hexString += "00";
                 ChecksumTmp.Add(0);
-                List<byte> it = BinData.GetRange((int)i * (int)ByteIndex, (int)ByteIndex);
+                List<byte> it = BinData.GetRange(i * ByteIndex, ByteIndex);
                 ChecksumTmp.AddRange(it);
                 foreach (byte data in it)
                 {
