@@ -6,8 +6,9 @@ using Xunit;
 namespace TUSB3x10_EEPROM_Burner.Tests
 {
     /// <summary>
-    /// The board jobs through the collections and Hid_3x10device, as the main window joins them,
-    /// against the stand-in in stubs/ (two TUSB3410 boards, a keyboard, a TUSB3210 board).
+    /// Finding, burning, reading and controlling the boards through the collections and
+    /// Hid_3x10device, as the main window uses them, against the stand-in in stubs/ (two TUSB3410
+    /// boards, a keyboard, a TUSB3210 board).
     /// </summary>
     public class BoardTests
     {
